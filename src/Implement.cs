@@ -57,6 +57,8 @@ namespace PageOverlapDisplayCS
                 MainForm form = new MainForm();
                 if (form != null)
                 {
+                    // Set before Show, so the redraw that Load asks for reaches this document.
+                    form.AVDoc = avDoc;
                     // The form is shown before it is moved, so it can briefly appear at its
                     // default spot. Passing the owner as a WindowWrapper makes the native viewer
                     // window its owner, so the form stays on top of it.
@@ -68,7 +70,6 @@ namespace PageOverlapDisplayCS
                     GetWindowRect(hOwner, out rect);
                     form.Location = new System.Drawing.Point(rect.left, rect.top);
 
-                    form.AVDoc = avDoc;
                     MainFormDic.Add(avDoc, form);
                 }
             }

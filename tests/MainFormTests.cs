@@ -20,7 +20,10 @@ namespace PageOverlapDisplayCS.Tests
         #region (テスト用のビューアウィンドウ)
         private readonly List<Form> owners = new List<Form>();
         private readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-        private int paints = 0;
+        /// <summary>
+        /// What the viewer read back at its last paint: the page and the transparency.
+        /// </summary>
+        private int drawnPage = -1, drawnTransparency = -1;
 
         public MainFormTests()
         {
@@ -41,7 +44,11 @@ namespace PageOverlapDisplayCS.Tests
             Form owner = new Form();
             owner.StartPosition = FormStartPosition.Manual;
             owner.Location = new Point(x, y);
-            owner.Paint += (sender, e) => paints++;
+            owner.Paint += (sender, e) =>
+            {
+                drawnPage = API.GetMainFormPDFPageNum(owner.Handle);
+                drawnTransparency = API.GetMainFormTransparency(owner.Handle);
+            };
             owner.Show();
             owners.Add(owner);
             Pump();
@@ -79,6 +86,7 @@ namespace PageOverlapDisplayCS.Tests
         {
             FileBox(form).Text = path;
             Raise(FileBox(form), "OnKeyPress", new KeyPressEventArgs('\r'));
+            Pump();
         }
 
         private static DragEventArgs Drag(MainForm form, string handler, string path)
@@ -135,8 +143,10 @@ namespace PageOverlapDisplayCS.Tests
 
             Assert.True(form.Visible);
             Assert.True(API.IsShowMainForm(owner.Handle));
-            Assert.Equal(new Point(150, 90), form.Location);
+            Assert.Equal(owner.PointToScreen(Point.Empty), form.Location);
             Assert.Equal(5, API.GetMainFormTransparency(owner.Handle));
+            // 透過率の初期値を読むためにビューアを再描画
+            Assert.Equal(5, drawnTransparency);
 
             // 別の文書には別のフォーム
             Form second = ShowOwner(300, 200);
@@ -238,17 +248,15 @@ namespace PageOverlapDisplayCS.Tests
             MainForm form = ShowMainForm(owner);
             TypeAndEnter(form, WritePdf("four.pdf", 4));
 
-            int before = paints;
             form.comboBoxPageNum.SelectedIndex = 2;
             Pump();
-            Assert.True(paints > before);
             Assert.Equal(2, API.GetMainFormPDFPageNum(owner.Handle));
+            Assert.Equal(2, drawnPage);
 
-            before = paints;
             form.comboBoxTransparency.SelectedIndex = 10;
             Pump();
-            Assert.True(paints > before);
             Assert.Equal(10, API.GetMainFormTransparency(owner.Handle));
+            Assert.Equal(10, drawnTransparency);
         }
         #endregion
     }
