@@ -6,7 +6,6 @@
 #include <iconv.h>
 #include <stdint.h>
 #include <stdlib.h>
-#include <string.h>
 #include <X11/Xlib.h>
 #include <qpdf/qpdf-c.h>
 
