@@ -79,8 +79,9 @@ namespace PageOverlapDisplayCS
         private void buttonOverlapFileRef_Click(object sender, EventArgs e)
         {
             // 空じゃなかったら現在表示しているファイル名を初期設定に渡す
-            if (textBoxOverlapFile.Text.Length != 0) {
-                // Opens the dialog on the folder and name of the current entry.
+            if (textBoxOverlapFile.Text.Length != 0 && textBoxOverlapFile.Text.IndexOfAny(Path.GetInvalidPathChars()) < 0) {
+                // Opens the dialog on the folder and name of the current entry. An entry with characters
+                // invalid in paths (a pasted path in quotes, say) is skipped: the Path calls throw on it.
                 pdfOpenFileDialog.InitialDirectory = Path.GetDirectoryName(textBoxOverlapFile.Text);
                 pdfOpenFileDialog.FileName = Path.GetFileName(textBoxOverlapFile.Text);
             }
